@@ -11,7 +11,7 @@ namespace DynamicFun {
         /// These are the command handlers loaded from the plug-in libraries.
         /// </summary>
         [ImportMany]
-        public Lazy<IDynamicFileSystemCommand, IDictionary<string, string>>[] Commands { get; set; }
+        public Lazy<IDynamicFileSystemCommand, IDictionary<string, object>>[] Commands { get; set; }
 
         static void Main(string[] args) {
             Program p = new Program();

@@ -25,6 +25,8 @@ namespace DynamicFun.Lib.Implementations
             else this.StoreItemType = ObjectType.Unspecified;
             // When no member name is given, the full path serves as the name.
             this.MemberName = memberName==null?path:memberName;
+            if (filter != null)
+                this.Filter = filter;
         }
 
         public override bool TryGetIndex(GetIndexBinder binder, object[] indexes, out object result)
@@ -99,7 +101,7 @@ namespace DynamicFun.Lib.Implementations
             string memberTravel = memberName;
             if (System.IO.File.Exists(path) || System.IO.Directory.Exists(path))
             {
-                result = new FileSystemStorageObject(path, MemberName, Filter, this);
+                result = new FileSystemStorageObject(path, memberName, Filter, this);
                 return true;
             }
             while (travel != null)
@@ -126,7 +128,7 @@ namespace DynamicFun.Lib.Implementations
             var t = System.IO.Directory.GetFileSystemEntries(CurrentPath, Filter).AsEnumerable();
             // Children are made without a member name or parent, so each child's name is its full
             // path.
-            var newEnum = t.Select(fobj => new FileSystemStorageObject(fobj , Filter));
+            var newEnum = t.Select(fobj => new FileSystemStorageObject(fobj , null, Filter));
             return (IEnumerable<DynamicStorageObject>)newEnum;
         }
     }
