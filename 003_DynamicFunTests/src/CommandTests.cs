@@ -84,7 +84,7 @@ namespace DynamicFun.Tests
     [ExportMetadata("Command", "touch")]
     public class TouchCommand : IDynamicFileSystemCommand
     {
-        public DynamicFileSystemObject Execute(object[] args) { return new DynamicFileSystemObject((string)args[0]); }
+        public DynamicFileSystemObject Execute(object[] args) { return null; }
     }
 
     [Export(typeof(IDynamicFileSystemCommand))]
