@@ -119,6 +119,9 @@ namespace DynamicFun.Lib
         /// </summary>
         public bool Delete()
         {
+            // A placeholder keeps its parent's path, so that path is not its own to delete.
+            if (_type == ObjectType.Unspecified)
+                return false;
             string curPath = this._curPath;
             if (File.Exists(curPath))
             {

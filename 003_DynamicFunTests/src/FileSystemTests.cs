@@ -82,6 +82,7 @@ namespace DynamicFun.Tests
             Assert.IsTrue(fs.renamed.txt.Delete());
             Assert.IsFalse(File.Exists(Path.Combine(dir, "renamed.txt")));
             Assert.ThrowsExactly<Exception>(() => fs.missing.Rename("x.txt"));
+            Assert.IsFalse(fs.missing.Delete());
         }
     }
 }
