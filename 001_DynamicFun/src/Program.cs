@@ -20,7 +20,7 @@ namespace DynamicFun {
             var catalog = new DirectoryCatalog(Environment.CurrentDirectory, "*.Commands*.dll");
             var container = new CompositionContainer(catalog);
             // Composition fills Commands; without it the loop below would hit null.
-            AttributedModelServices.ComposeParts(container, p);
+            container.ComposeParts(p);
 
             foreach (var item in p.Commands) {
                 // Lookup throws if a plug-in declares no "Command" metadata entry.
