@@ -145,9 +145,9 @@ namespace DynamicFun.Lib
                 if (arg is DynamicStorageObject)
                 {
                     types.Add(typeof(string));
-                    var db = arg as DynamicStorageObject;
-                    if (db.StoreItemType == ObjectType.Unspecified) newArgs.Add((arg as DynamicStorageObject).ProjectedPath);
-                    else newArgs.Add((arg as DynamicStorageObject).CurrentPath);
+                    var node = arg as DynamicStorageObject;
+                    if (node.StoreItemType == ObjectType.Unspecified) newArgs.Add(node.ProjectedPath);
+                    else newArgs.Add(node.CurrentPath);
                 }
                 else
                 {
