@@ -43,7 +43,7 @@ namespace DynamicFun.Lib
         public override IEnumerable<string> GetDynamicMemberNames()
         {
             // Lists full paths, not bare names, filtered by the pattern given at construction.
-            return Directory.GetFileSystemEntries(this._curPath, _filter).AsEnumerable();
+            return Directory.GetFileSystemEntries(this._curPath, _filter);
         }
 
         DynamicFileSystemObject Parent { get; set; }
@@ -86,9 +86,7 @@ namespace DynamicFun.Lib
             get
             {
                 // Children get no parent, so dotted names cannot be joined back past them.
-                var dynChildren = Directory.GetFileSystemEntries(_curPath, _filter).AsEnumerable().Select(fobj => new DynamicFileSystemObject(fobj, null, _filter));
-
-                return dynChildren;
+                return Directory.GetFileSystemEntries(_curPath, _filter).Select(entry => new DynamicFileSystemObject(entry, null, _filter));
             }
             }
         /// <summary>
