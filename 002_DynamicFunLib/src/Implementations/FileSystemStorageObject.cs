@@ -56,16 +56,16 @@ namespace DynamicFun.Lib.Implementations
             }
             if (System.IO.Directory.Exists(CurrentPath) && this.StoreItemType!= ObjectType.Unspecified)
             {
-                var dyObj = new System.IO.DirectoryInfo(CurrentPath);
-                if (TryInvokeMethodOrProperty(dyObj, binder.Name, args, out result))
+                var info = new System.IO.DirectoryInfo(CurrentPath);
+                if (TryInvokeMethodOrProperty(info, binder.Name, args, out result))
                     return true;
             }
             else
             {
                 // Files and nodes of unknown kind are both resolved through FileInfo on the
                 // projected dotted path.
-                var dyObj = new System.IO.FileInfo(ProjectedPath);
-                if (TryInvokeMethodOrProperty(dyObj, binder.Name, args, out result))
+                var info = new System.IO.FileInfo(ProjectedPath);
+                if (TryInvokeMethodOrProperty(info, binder.Name, args, out result))
                     return true;
             }
 
@@ -76,7 +76,7 @@ namespace DynamicFun.Lib.Implementations
 
         public override IEnumerable<string> GetDynamicMemberNames()
         {
-            return System.IO.Directory.GetFileSystemEntries(CurrentPath, Filter).AsEnumerable();
+            return System.IO.Directory.GetFileSystemEntries(CurrentPath, Filter);
         }
         /// <summary>
         /// Member access never fails: a name with no matching entry becomes a dummy node, so
@@ -125,11 +125,10 @@ namespace DynamicFun.Lib.Implementations
 
         public override IEnumerable<DynamicStorageObject> GetChildren()
         {
-            var t = System.IO.Directory.GetFileSystemEntries(CurrentPath, Filter).AsEnumerable();
+            var entries = System.IO.Directory.GetFileSystemEntries(CurrentPath, Filter);
             // Children are made without a member name or parent, so each child's name is its full
             // path.
-            var newEnum = t.Select(fobj => new FileSystemStorageObject(fobj , null, Filter));
-            return (IEnumerable<DynamicStorageObject>)newEnum;
+            return entries.Select(entry => new FileSystemStorageObject(entry, null, Filter));
         }
     }
 }
