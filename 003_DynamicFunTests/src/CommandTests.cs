@@ -9,7 +9,6 @@ namespace DynamicFun.Tests
     using System.ComponentModel.Composition;
     using System.Diagnostics.CodeAnalysis;
     using System.Reflection;
-    using System.Dynamic;
     using System.Runtime.CompilerServices;
     using Microsoft.CSharp.RuntimeBinder;
 
